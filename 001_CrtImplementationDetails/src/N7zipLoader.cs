@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty type; has no members.
+/// </summary>
+public class N7zipLoader
+{
+}
