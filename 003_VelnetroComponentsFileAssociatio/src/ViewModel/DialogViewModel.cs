@@ -26,7 +26,7 @@ namespace Velnetro.Components.FileAssociations.ViewModel
         if (!string.IsNullOrEmpty(defaultExtension))
         {
           // Stays null when no association matches the default extension.
-          this.SelectedAssociation = this.FileAssociations.FirstOrDefault(association => Common.FileHelper.ExtensionsAreEqual(association.FileAssociationModel.Extension, defaultExtension));
+          this.SelectedAssociation = this.FileAssociations.FirstOrDefault(association => Velnetro.Common.FileHelper.ExtensionsAreEqual(association.FileAssociationModel.Extension, defaultExtension));
         }
       }
     }
