@@ -9,7 +9,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Shell;
 using Velnetro.Components.Win32;
-using Velnetro.Components.Win32.Shell32;
+using static Velnetro.Components.Win32.Shell32;
 using Screen = System.Windows.Forms.Screen;
 using Cursor = System.Windows.Forms.Cursor;
 using Image = System.Windows.Controls.Image;
@@ -167,7 +167,7 @@ namespace Velnetro.Components.View
 			if (inputType != MessageBoxInputType.MultiLine)
 			{
 				// The screen under the mouse cursor is used, not the owner's screen.
-				var screen = Screen.FromPoint(Cursor.Position);
+				var screen = Screen.FromPoint(System.Windows.Forms.Cursor.Position);
 				MaxHeight = screen.WorkingArea.Height * MaxScreenHeight;
 			}
 

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Velnetro.Components.View
+{
+	public class BaseSystemWindow : Window
+	{
+	}
+}

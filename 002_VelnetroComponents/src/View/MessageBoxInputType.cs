@@ -1,0 +1,9 @@
+namespace Velnetro.Components.View
+{
+	public enum MessageBoxInputType
+	{
+		None,
+		SingleLine,
+		MultiLine
+	}
+}

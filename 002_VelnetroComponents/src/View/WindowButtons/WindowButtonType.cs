@@ -1,0 +1,10 @@
+namespace Velnetro.Components.View.WindowButtons
+{
+	public enum WindowButtonType
+	{
+		Unkwnown,
+		Ok,
+		Cancel,
+		Back
+	}
+}
