@@ -127,7 +127,8 @@ namespace Velnetro.Components.FileAssociations
 
         /// <summary>
         /// Returns null when no program is chosen, for example when the ask dialog is cancelled or
-        /// the system has no command. Throws if the path does not exist or has no association.
+        /// the system has no command. Throws if the path does not exist, or has no association
+        /// while AutoAddAssociation is off.
         /// </summary>
         public Process OpenFile(string path)
         {
@@ -158,7 +159,7 @@ namespace Velnetro.Components.FileAssociations
 
         public ExecutableArgs GetExecutableArgs(string path)
         {
-            return GetExecutableArgsInternal(path, false);
+            return GetExecutableArgsInternal(path, true);
         }
 
         private ExecutableArgs GetExecutableArgsInternal(string path, bool useAutoAdd)
@@ -182,7 +183,7 @@ namespace Velnetro.Components.FileAssociations
                 association = new FileAssociation
                 {
                     CallMode = CallMode.AlwaysAsk,
-                    Extension = Path.GetExtension(path),
+                    Extension = Directory.Exists(path) ? string.Empty : Path.HasExtension(path) ? Path.GetExtension(path) : ".",
                     ExecutableList = null
                 };
 

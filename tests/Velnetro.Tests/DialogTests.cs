@@ -150,13 +150,29 @@ namespace Velnetro.Tests
         }
 
         [Fact]
-        public void Missing_paths_and_unknown_extensions_throw()
+        public void Missing_paths_and_unknown_extensions_without_auto_add_throw()
         {
-            var dialog = new Dialog();
+            var dialog = new Dialog { AutoAddAssociation = false };
             dialog.AddOrUpdate(FirstConfigured(".txt", "/usr/bin/app"));
 
             Assert.Throws<InvalidOperationException>(() => dialog.GetExecutableArgs(Path.Combine(_folder, "missing.txt")));
             Assert.Throws<InvalidOperationException>(() => dialog.OpenFile(CreateFile("a.doc")));
+        }
+
+        [Fact]
+        public void Unknown_extensions_are_added_to_ask_the_user()
+        {
+            var dialog = new Dialog();
+            // Asking opens a WPF window, which Mono lacks; the entry is added before it opens.
+            Record.Exception(() => dialog.OpenFile(CreateFile("a.doc")));
+            Record.Exception(() => dialog.OpenFile(CreateFile("readme")));
+
+            foreach (var extension in new[] { ".DOC", "." })
+            {
+                FileAssociation added = null;
+                dialog.AddOrUpdate(extension, updateValueFactory: (current, incoming) => added = current);
+                Assert.Equal(CallMode.AlwaysAsk, added?.CallMode);
+            }
         }
     }
 }

@@ -42,7 +42,10 @@ namespace Velnetro.Components.FileAssociations.Service
 
             if (extension != string.Empty && !extension.StartsWith(".")) { return null; }
 
-            return GetFileIcon(extension, large).ToImageSource();
+            using (Icon icon = GetFileIcon(extension, large))
+            {
+                return icon.ToImageSource();
+            }
         }
 
         public static ImageSource GetAssociatedIcon(string fullPath)
