@@ -90,7 +90,8 @@ namespace Velnetro.Components.Common
                                               bfSize = fileSize,
                                               bfReserved1 = 0,
                                               bfReserved2 = 0,
-                                              bfOffBits = fileHeaderSize + infoHeaderSize + (infoheader.biClrUsed*4)
+                                              // A 40-byte header with bitfields (3) is followed by its three masks.
+                                              bfOffBits = fileHeaderSize + infoHeaderSize + (infoheader.biClrUsed*4) + (infoheader.biCompression == 3 && infoHeaderSize == 40 ? 12 : 0)
                                           };
 
             byte[] fileHeaderBytes = BinaryStructConverter.ToByteArray<BITMAPFILEHEADER>(fileHeader);
@@ -133,8 +134,9 @@ namespace Velnetro.Components.Common
             {
                 // copy data from the source image
                 using (var targetGraphics = System.Drawing.Graphics.FromImage(backingBitmap))
+                using (var bitmap = GetBitmap(convertedBitmap))
                 {
-                    targetGraphics.DrawImage(GetBitmap(convertedBitmap), new System.Drawing.Rectangle(0, 0, backingBitmap.Width, backingBitmap.Height));
+                    targetGraphics.DrawImage(bitmap, new System.Drawing.Rectangle(0, 0, backingBitmap.Width, backingBitmap.Height));
                 }
 
                 // dib files are stored in row-inverse order
