@@ -76,7 +76,15 @@ namespace Velnetro.Components.View.WindowButtons
             }
             else
             {
-                throw new System.NotImplementedException();
+                // Set in markup, the type comes before the button is in its window: the button is
+                // tagged with its type at that time once it is loaded.
+                RoutedEventHandler loaded = null;
+                loaded = (sender, args) =>
+                {
+                    button.Loaded -= loaded;
+                    TypeChangedCallback(button, new DependencyPropertyChangedEventArgs(TypeProperty, type, GetType(button)));
+                };
+                button.Loaded += loaded;
             }
         }
 
