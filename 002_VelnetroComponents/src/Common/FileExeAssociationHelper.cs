@@ -22,9 +22,11 @@ namespace Velnetro.Components.Common
 
 		public static bool IsAdministrator()
 		{
-			WindowsIdentity identity = WindowsIdentity.GetCurrent();
-			WindowsPrincipal principal = new WindowsPrincipal(identity);
-			return principal.IsInRole(WindowsBuiltInRole.Administrator);
+			using (WindowsIdentity identity = WindowsIdentity.GetCurrent())
+			{
+				WindowsPrincipal principal = new WindowsPrincipal(identity);
+				return principal.IsInRole(WindowsBuiltInRole.Administrator);
+			}
 		}
 
 		/// <summary>
@@ -42,13 +44,24 @@ namespace Velnetro.Components.Common
 			using (var key = Registry.ClassesRoot.CreateSubKey(appKey))
 			{
 				key.SetValue(string.Empty, fileExtensionDesc);
-				var defaultIcon = key.CreateSubKey("DefaultIcon");
-				defaultIcon.SetValue("", "\"" + exePath + "\",0");
+				using (var defaultIcon = key.CreateSubKey("DefaultIcon"))
+				{
+					defaultIcon.SetValue("", "\"" + exePath + "\",0");
+				}
 
 				using (RegistryKey subKey = key.CreateSubKey(FileExeAssociationHelper.Win32ShellRegistry))
 				{
-					subKey.CreateSubKey("edit").CreateSubKey("command").SetValue("", "\"" + exePath + "\" \"%1\"");
-					subKey.CreateSubKey("open").CreateSubKey("command").SetValue("", "\"" + exePath + "\" \"%1\"");
+					using (RegistryKey verb = subKey.CreateSubKey("edit"))
+					using (RegistryKey command = verb.CreateSubKey("command"))
+					{
+						command.SetValue("", "\"" + exePath + "\" \"%1\"");
+					}
+
+					using (RegistryKey verb = subKey.CreateSubKey("open"))
+					using (RegistryKey command = verb.CreateSubKey("command"))
+					{
+						command.SetValue("", "\"" + exePath + "\" \"%1\"");
+					}
 				}
 			}
 
