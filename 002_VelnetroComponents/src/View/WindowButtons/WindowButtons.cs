@@ -76,8 +76,8 @@ namespace Velnetro.Components.View.WindowButtons
             }
             else
             {
-                // Set in markup, the type comes before the button is in its window: the button is
-                // tagged with its type at that time once it is loaded.
+                // In markup the type is set before the button is in its window, so the type it
+                // has then is applied once the button is loaded.
                 RoutedEventHandler loaded = null;
                 loaded = (sender, args) =>
                 {
