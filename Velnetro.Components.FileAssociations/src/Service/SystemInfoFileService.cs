@@ -326,7 +326,7 @@ namespace Velnetro.Components.FileAssociations.Service
             }
 
             // Windows Vista and above
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey($"{@"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\"}{extension}"))
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey($@"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\{extension}"))
             {
                 if (key != null)
                 {
@@ -345,8 +345,8 @@ namespace Velnetro.Components.FileAssociations.Service
 
                             // A null or empty ProgId ends in a null descriptor, which
                             // AddFileToProgramList ignores.
-                            ExeDescriptor loveThisApp = GetApplicationFileLink(prog);
-                            AddFileToProgramList(programs, loveThisApp);
+                            ExeDescriptor exeDescriptor = GetApplicationFileLink(prog);
+                            AddFileToProgramList(programs, exeDescriptor);
                         }
                     }
                     LoadOpenWithSubkey("OpenWithList", programs, key);
@@ -358,8 +358,8 @@ namespace Velnetro.Components.FileAssociations.Service
                         {
                             foreach (string appProgId in openWithProgids.GetValueNames())
                             {
-                                ExeDescriptor loveThisApp = GetApplicationFileLink(appProgId);
-                                AddFileToProgramList(programs, loveThisApp);
+                                ExeDescriptor exeDescriptor = GetApplicationFileLink(appProgId);
+                                AddFileToProgramList(programs, exeDescriptor);
                             }
                         }
                     }
@@ -376,14 +376,14 @@ namespace Velnetro.Components.FileAssociations.Service
                             {
                                 foreach (string app in apps)
                                 {
-                                    using (RegistryKey openWithProgids = appRoot.OpenSubKey($"{app}\\SupportedTypes"))
+                                    using (RegistryKey supportedTypes = appRoot.OpenSubKey($"{app}\\SupportedTypes"))
                                     {
-                                        if (openWithProgids != null)
+                                        if (supportedTypes != null)
                                         {
-                                            if (openWithProgids.GetValueNames().Contains(extension))
+                                            if (supportedTypes.GetValueNames().Contains(extension))
                                             {
-                                                ExeDescriptor loveThisApp = GetApplicationFileLink(app);
-                                                AddFileToProgramList(programs, loveThisApp);
+                                                ExeDescriptor exeDescriptor = GetApplicationFileLink(app);
+                                                AddFileToProgramList(programs, exeDescriptor);
 
                                             }
                                         }
@@ -465,7 +465,7 @@ namespace Velnetro.Components.FileAssociations.Service
 
         private static ExeDescriptor GetFileLinkFromCurrentVersionRegistry(string app)
         {
-            using (RegistryKey pathsRoot = Registry.LocalMachine.OpenSubKey($"{@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\"}{app}"))
+            using (RegistryKey pathsRoot = Registry.LocalMachine.OpenSubKey($@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\{app}"))
             {
                 if (pathsRoot != null)
                 {
@@ -500,8 +500,8 @@ namespace Velnetro.Components.FileAssociations.Service
 
         private static ExeDescriptor GetFileLinkFromApplicationsRegistry(string app)
         {
-            const string s = @"Applications\";
-            using (RegistryKey applicationShellRegistryKey = Registry.ClassesRoot.OpenSubKey(s + app + "\\shell"))
+            const string applicationsKey = @"Applications\";
+            using (RegistryKey applicationShellRegistryKey = Registry.ClassesRoot.OpenSubKey(applicationsKey + app + "\\shell"))
             {
                 // Falls back to a class key of the same name when no Applications entry exists.
                 using (RegistryKey applicationRegistryKey = applicationShellRegistryKey ?? Registry.ClassesRoot.OpenSubKey(app + "\\shell"))
