@@ -132,10 +132,10 @@ namespace Velnetro.Components.FileAssociations
         /// </summary>
         public Process OpenFile(string path)
         {
-            var executableArgsInternal = GetExecutableArgs(path);
-            if (executableArgsInternal != null)
+            var executableArgs = GetExecutableArgs(path);
+            if (executableArgs != null)
             {
-                return Process.Start(executableArgsInternal.Exe, executableArgsInternal.Args);
+                return Process.Start(executableArgs.Exe, executableArgs.Args);
             }
 
             return null;
@@ -147,11 +147,11 @@ namespace Velnetro.Components.FileAssociations
         /// </summary>
         public Process OpenFileWith(string path, ProcessStartInfo startInfo)
         {
-            var executableArgsInternal = GetExecutableArgs(path);
-            if (executableArgsInternal != null)
+            var executableArgs = GetExecutableArgs(path);
+            if (executableArgs != null)
             {
-                startInfo.Arguments = executableArgsInternal.Args;
-                startInfo.FileName = executableArgsInternal.Exe;
+                startInfo.Arguments = executableArgs.Args;
+                startInfo.FileName = executableArgs.Exe;
             }
 
             return Process.Start(startInfo);
@@ -314,41 +314,41 @@ namespace Velnetro.Components.FileAssociations
         /// C:\a.txt, if the program part comes back as C:\app.exe, removing it leaves ""
         /// "C:\a.txt". Dropping the empty quotes and trimming gives "C:\a.txt".
         /// </summary>
-        private static ExecutableArgs ReplaceExecutableArgs(string executableFilePath, string filePath)
+        private static ExecutableArgs ReplaceExecutableArgs(string commandLine, string filePath)
         {
-            var companionPath = SystemInfoFileService.ExtractFilePath(executableFilePath);
+            var programPath = SystemInfoFileService.ExtractFilePath(commandLine);
             // If the program part is only the placeholder, the file itself becomes the program.
-            if (companionPath.Contains("%1"))
+            if (programPath.Contains("%1"))
             {
-                companionPath = filePath;                
-                executableFilePath = SystemInfoFileService.RemoveFilePath(executableFilePath);
+                programPath = filePath;                
+                commandLine = SystemInfoFileService.RemoveFilePath(commandLine);
             }
 
             // Only the first placeholder kind found is replaced.
-            if (executableFilePath.Contains("%1"))
+            if (commandLine.Contains("%1"))
             {
-                executableFilePath = executableFilePath.Replace("%1", filePath);
+                commandLine = commandLine.Replace("%1", filePath);
             }
-            else if (executableFilePath.Contains("%*"))
+            else if (commandLine.Contains("%*"))
             {
-                executableFilePath = executableFilePath.Replace("%*", filePath);
+                commandLine = commandLine.Replace("%*", filePath);
             }
-            else if (executableFilePath.Contains("%l"))
+            else if (commandLine.Contains("%l"))
             {
-                executableFilePath = executableFilePath.Replace("%l", filePath);
+                commandLine = commandLine.Replace("%l", filePath);
             }
             else
             {
                 // With no placeholder, the file is appended in quotes so that a path with spaces
                 // stays one argument.
-                executableFilePath = $"{executableFilePath} \"{filePath}\"";
+                commandLine = $"{commandLine} \"{filePath}\"";
             }
 
-            var args = executableFilePath.Replace(companionPath, "")
+            var args = commandLine.Replace(programPath, "")
                 .Replace("\"\"", "")
                 .Trim();
 
-            return new ExecutableArgs(companionPath, args);
+            return new ExecutableArgs(programPath, args);
         }
 
         private void OpenSettings(string defaultExtension)
