@@ -276,10 +276,10 @@ namespace Velnetro.Components.FileAssociations.ViewModel
     private readonly Predicate<object> _canExecute;
     private readonly Action<object> _execute;
     /// <summary>
-    /// Set while a command is running, so every RelayCommand reports it cannot execute, which
+    /// Set while this command is running, so it reports that it cannot execute, which
     /// blocks re-entry from the UI.
     /// </summary>
-    private volatile bool _executed;
+    private volatile bool _executing;
     private object _lock = new object();
 
     public RelayCommand(Action<object> execute)
@@ -297,7 +297,7 @@ namespace Velnetro.Components.FileAssociations.ViewModel
     [DebuggerStepThrough]
     public bool CanExecute(object parameter)
     {
-      return !this._executed && (this._canExecute == null
+      return !this._executing && (this._canExecute == null
           || this._canExecute.Invoke(parameter));
     }
 
@@ -313,10 +313,10 @@ namespace Velnetro.Components.FileAssociations.ViewModel
       // normally, so an exception leaves the command disabled.
       lock (this._lock)
       {
-        this._executed = true;
+        this._executing = true;
         CommandManager.InvalidateRequerySuggested();
         this._execute.Invoke(parameter);
-        this._executed = false;
+        this._executing = false;
         CommandManager.InvalidateRequerySuggested();
       }
     }

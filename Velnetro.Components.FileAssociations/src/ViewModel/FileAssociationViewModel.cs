@@ -50,7 +50,7 @@ namespace Velnetro.Components.FileAssociations.ViewModel
 
             _defaultCallMode = FileAssociationModel.CallMode;
 
-            CallModeList = ((CallMode[])System.Enum.GetValues(typeof(CallMode))).Cast<CallMode>()
+            CallModeList = ((CallMode[])System.Enum.GetValues(typeof(CallMode)))
                 .Where(mode =>
                 {
                     // System default is offered only when an exe is registered for the type. A
