@@ -36,17 +36,17 @@ namespace Velnetro.Stags.Images.Helpers
                 if (stream.Length >= item.Value.Length)
                 {
                     var magic = ReadFromStream(stream, item.Value.Length);
-                    bool ret = true;
+                    bool matches = true;
                     for (int j = 0; j < magic.Length; j++)
                     {
                         if (magic[j] != item.Value[j])
                         {
-                            ret = false;
+                            matches = false;
                             break;
                         }
                     }
 
-                    if (ret)
+                    if (matches)
                     {
                         return item.Key;
                     }
@@ -82,7 +82,7 @@ namespace Velnetro.Stags.Images.Helpers
             // at 800x600.
             if (decodePixelWidth > 0 && decodePixelWidth < originalWidth)
             {
-                double ratio = (double)originalWidth / (double)originalHeight;
+                double ratio = (double)originalWidth / originalHeight;
                 originalWidth = decodePixelWidth;
                 originalHeight = (int)(originalWidth / ratio);
             }
