@@ -16,6 +16,6 @@ public delegate int CloseFileCallback(int streamID, IntPtr ptrName);
 public delegate int ReadCallback(int streamID, IntPtr buf, int size);
 
 /// <summary>
-/// The second parameter is named buf but carries an offset as int.
+/// Moves the stream to offset, counted from origin.
 /// </summary>
-public delegate int SeekCallback(int streamID, int buf, int origin);
+public delegate int SeekCallback(int streamID, int offset, int origin);
