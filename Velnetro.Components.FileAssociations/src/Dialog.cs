@@ -318,7 +318,7 @@ namespace Velnetro.Components.FileAssociations
         {
             var programPath = SystemInfoFileService.ExtractFilePath(commandLine);
             // If the program part is only the placeholder, the file itself becomes the program.
-            if (programPath.Contains("%1"))
+            if (programPath.Contains(SystemInfoFileService.ItselfPath))
             {
                 programPath = filePath;                
                 commandLine = SystemInfoFileService.RemoveFilePath(commandLine);

@@ -248,7 +248,7 @@ namespace Velnetro.Components.FileAssociations.ViewModel
       string appPath = SystemInfoFileService.ExtractFilePath(executable);
       // "%1" as the program means the file runs itself, so its name comes from the extension's
       // friendly app name and not from a program file.
-      if (appPath == "%1")
+      if (appPath == SystemInfoFileService.ItselfPath)
       {
         Executable = executable;
         ExecutableFile = Strings.Common.ExecuteItself;
